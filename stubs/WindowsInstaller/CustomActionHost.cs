@@ -16,12 +16,12 @@ namespace WindowsInstaller
         const int VT_I4 = 3;
         const int VT_LPWSTR = 31;
         static readonly int FieldSize = 2 * IntPtr.Size;
-        static readonly IntPtr Response = Marshal.AllocHGlobal(4 * 2 * IntPtr.Size);
+        static readonly IntPtr Response = Marshal.AllocHGlobal(4 * FieldSize);
         static IntPtr responseString;
 
-        static Dictionary<string, string> properties = new Dictionary<string, string>();
-        static Dictionary<int, Dictionary<int, string>> records = new Dictionary<int, Dictionary<int, string>>();
-        static List<string> log = new List<string>();
+        static Dictionary<string, string> properties;
+        static Dictionary<int, Dictionary<int, string>> records;
+        static List<string> log;
         static int lastHandle;
         static bool printLog;
 
