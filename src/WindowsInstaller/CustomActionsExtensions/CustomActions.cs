@@ -48,7 +48,7 @@ namespace WinInstallerCustomActions
             session.Log("WinInstallerCustomActions.CA.ValidateIfGUID: Starting to check if token {0} is a valid GUID", value);
             try
             {
-                Regex regex = new System.Text.RegularExpressions.Regex("^([0-9A-Fa-f]{8}[-][0-9A-Fa-f]{4}[-][0-9A-Fa-f]{4}[-][0-9A-Fa-f]{4}[-][0-9A-Fa-f]{12})$");
+                Regex regex = new Regex("^([0-9A-Fa-f]{8}[-][0-9A-Fa-f]{4}[-][0-9A-Fa-f]{4}[-][0-9A-Fa-f]{4}[-][0-9A-Fa-f]{12})$");
                 if (regex.IsMatch(value))
                 {
                     session.Log("WinInstallerCustomActions.CA.ValidateIfGUID: The token {0} is a valid GUID", value);
@@ -78,7 +78,7 @@ namespace WinInstallerCustomActions
             session.Log($"WinInstallerCustomActions.CA.SleepDuringInstall : Begin SleepDuringInstall");
             try
             {
-                sleepTime = (Int16.Parse(sleepTimeStr));
+                sleepTime = Int16.Parse(sleepTimeStr);
             }
             catch (Exception ex)
             {
