@@ -44,7 +44,6 @@ namespace WinInstallerCustomActions
         {
             session["TOKEN"] = session["TOKEN"].Trim();
             string value = session["TOKEN"];
-            value.Trim();
             session.Log("WinInstallerCustomActions.CA.ValidateIfGUID: Starting to check if token {0} is a valid GUID", value);
             try
             {
