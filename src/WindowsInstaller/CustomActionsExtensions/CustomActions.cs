@@ -177,17 +177,17 @@ namespace WinInstallerCustomActions
                 jsonObject = JsonConvert.DeserializeObject<JSONConfig>(jsonString);
             }
 
-            ProxySetting _proxyDetails = jsonObject == null ? null : jsonObject.proxySetting;
-            if (_proxyDetails != null)
+            ProxySetting proxyDetails = jsonObject == null ? null : jsonObject.proxySetting;
+            if (proxyDetails != null)
             {
-                if (_proxyDetails.Port == -1 || String.IsNullOrEmpty(_proxyDetails.IP))
+                if (proxyDetails.Port == -1 || String.IsNullOrEmpty(proxyDetails.IP))
                 {
                     session.Log($"WinInstallerCustomActions.CA.ParseProxyJSONToProperties : IP and/or Port is empty or invalid. Not setting proxy properties");
                     return false;
                 }
-                session["PROXYPROTOCOL"] = _proxyDetails.Protocol;
-                session["PROXYIP"] = _proxyDetails.IP;
-                session["PROXYPORT"] = _proxyDetails.Port.ToString();
+                session["PROXYPROTOCOL"] = proxyDetails.Protocol;
+                session["PROXYIP"] = proxyDetails.IP;
+                session["PROXYPORT"] = proxyDetails.Port.ToString();
                 session["PROXYUSERNAME"] = "";
                 session["PROXYPASSWORD"] = "";
                 session["PROXYREQUIRED"] = "1";
